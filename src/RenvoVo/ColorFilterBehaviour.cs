@@ -17,6 +17,7 @@ internal partial class ColorFilterBehaviour : MonoBehaviour
     internal static bool Available { get; private set; } = true;
 
     private Volume _volume;
+    private VolumeProfile _profile;
     private ChannelMixer _mixer;
     private bool _failed;
     private float _nextCheck;
@@ -70,6 +71,80 @@ internal partial class ColorFilterBehaviour : MonoBehaviour
         {
             Plugin.Filter.Value = _lastMode;
         }
+    }
+
+    /// <summary>
+    /// Simulation matrices per vision type (Machado, Oliveira and Fernandes 2009, severity 1): rows
+    /// the red, green and blue output, columns the input.
+    /// </summary>
+    private static readonly float[][,] Simulations =
+    {
+        new[,] { { 0.152286f, 1.052583f, -0.204868f }, { 0.114503f, 0.786281f, 0.099216f }, { -0.003882f, -0.048116f, 1.051998f } },
+        new[,] { { 0.367322f, 0.860646f, -0.227968f }, { 0.280085f, 0.672501f, 0.047413f }, { -0.011820f, 0.042940f, 0.968881f } },
+        new[,] { { 1.255528f, -0.076749f, -0.178779f }, { -0.078411f, 0.930809f, 0.147602f }, { 0.004733f, 0.691367f, 0.303900f } },
+    };
+
+    /// <summary>
+    /// Daltonisation: what the missing cones lose is moved into the green and blue channels.
+    /// </summary>
+    private static readonly float[,] Shift = { { 0f, 0f, 0f }, { 0.7f, 1f, 0f }, { 0.7f, 0f, 1f } };
+
+    private void Apply()
+    {
+        if (_volume == null)
+        {
+            Il2CppReferenceArray<Object> volumes = Object.FindObjectsOfType(Il2CppType.Of<Volume>());
+            // No Volume in this scene: nothing to filter yet.
+            if (volumes.Length == 0) return;
+            _volume = volumes[0].TryCast<Volume>();
+        }
+
+        if (_mixer == null || _profile != _volume.profile)
+        {
+            _profile = _volume.profile;
+            _mixer = FindOrAdd(_profile);
+        }
+        if (_mixer == null) return;
+
+        float[,] m = Matrix();
+        Set(_mixer.redOutRedIn, m[0, 0]);
+        Set(_mixer.redOutGreenIn, m[0, 1]);
+        Set(_mixer.redOutBlueIn, m[0, 2]);
+        Set(_mixer.greenOutRedIn, m[1, 0]);
+        Set(_mixer.greenOutGreenIn, m[1, 1]);
+        Set(_mixer.greenOutBlueIn, m[1, 2]);
+        Set(_mixer.blueOutRedIn, m[2, 0]);
+        Set(_mixer.blueOutGreenIn, m[2, 1]);
+        Set(_mixer.blueOutBlueIn, m[2, 2]);
+    }
+
+    /// <summary>
+    /// The identity for Normal vision or no filter; else the simulation S, or the correction
+    /// I + Shift(I - S), blended with the identity by the intensity.
+    /// </summary>
+    private static float[,] Matrix()
+    {
+        var m = new float[3, 3];
+        var vision = Plugin.ToVision(Plugin.Vision.Value);
+        FilterSetting mode = Plugin.Filter.Value;
+        for (int i = 0; i < 3; i++)
+        {
+            for (int j = 0; j < 3; j++)
+            {
+                float identity = i == j ? 1f : 0f;
+                m[i, j] = identity;
+                if (vision == LanteFen.ColorVision.Normal || mode == FilterSetting.Aucun) continue;
+                float[,] s = Simulations[(int)vision - 1];
+                float target = s[i, j];
+                if (mode == FilterSetting.Correction)
+                {
+                    target = identity;
+                    for (int k = 0; k < 3; k++) target += Shift[i, k] * ((k == j ? 1f : 0f) - s[k, j]);
+                }
+                m[i, j] = identity + Plugin.Intensity.Value * (target - identity);
+            }
+        }
+        return m;
     }
 
     private static ChannelMixer FindOrAdd(VolumeProfile profile)
