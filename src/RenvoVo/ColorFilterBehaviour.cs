@@ -127,21 +127,21 @@ internal partial class ColorFilterBehaviour : MonoBehaviour
         var m = new float[3, 3];
         var vision = Plugin.ToVision(Plugin.Vision.Value);
         FilterSetting mode = Plugin.Filter.Value;
+        float[,] s = vision == LanteFen.ColorVision.Normal || mode == FilterSetting.Aucun ? null : Simulations[(int)vision - 1];
         for (int i = 0; i < 3; i++)
         {
             for (int j = 0; j < 3; j++)
             {
                 float identity = i == j ? 1f : 0f;
                 m[i, j] = identity;
-                if (vision == LanteFen.ColorVision.Normal || mode == FilterSetting.Aucun) continue;
-                float[,] s = Simulations[(int)vision - 1];
+                if (s == null) continue;
                 float target = s[i, j];
                 if (mode == FilterSetting.Correction)
                 {
                     target = identity;
                     for (int k = 0; k < 3; k++) target += Shift[i, k] * ((k == j ? 1f : 0f) - s[k, j]);
                 }
-                m[i, j] = identity + Plugin.Intensity.Value * (target - identity);
+                m[i, j] += Plugin.Intensity.Value * (target - identity);
             }
         }
         return m;
