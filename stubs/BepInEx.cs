@@ -83,6 +83,7 @@ namespace BepInEx.Configuration
         public ConfigEntry<T> Bind<T>(string section, string key, T defaultValue, ConfigDescription description)
         {
             var entry = new ConfigEntry<T>(this, section, key, defaultValue, description);
+            _entries.Add(entry);
             if (_read.TryGetValue((section, key), out string text))
             {
                 try
@@ -93,7 +94,6 @@ namespace BepInEx.Configuration
                 }
                 catch (Exception) { }
             }
-            _entries.Add(entry);
             Save();
             return entry;
         }
