@@ -185,21 +185,12 @@ namespace BepInEx.Logging
 
         public string SourceName { get; }
 
-        public void LogInfo(object data) => Console.WriteLine(Core.Logging.Interpolation.LogLine.Format("Info", SourceName, data));
-        public void LogWarning(object data) => Console.WriteLine(Core.Logging.Interpolation.LogLine.Format("Warning", SourceName, data));
+        public void LogInfo(object data) => Console.WriteLine($"[Info   :{SourceName}] {data}");
+        public void LogWarning(object data) => Console.WriteLine($"[Warning:{SourceName}] {data}");
     }
 
     public static class Logger
     {
         public static ManualLogSource CreateLogSource(string sourceName) => new(sourceName);
-    }
-}
-
-namespace BepInEx.Core.Logging.Interpolation
-{
-    /// <summary>How a log line reads: level, source, message.</summary>
-    public static class LogLine
-    {
-        public static string Format(string level, string source, object data) => $"[{level,-7}:{source}] {data}";
     }
 }

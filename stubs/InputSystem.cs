@@ -25,15 +25,10 @@ namespace UnityEngine.InputSystem
 
 namespace UnityEngine.InputSystem.Controls
 {
-    public class ButtonControl
+    public class KeyControl
     {
-        internal ButtonControl(bool pressed) => wasPressedThisFrame = pressed;
+        internal KeyControl(bool pressed) => wasPressedThisFrame = pressed;
 
         public bool wasPressedThisFrame { get; }
-    }
-
-    public class KeyControl : ButtonControl
-    {
-        internal KeyControl(bool pressed) : base(pressed) { }
     }
 }

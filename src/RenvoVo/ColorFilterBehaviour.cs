@@ -1,5 +1,4 @@
 using System;
-using BepInEx.Core.Logging.Interpolation;
 using Il2CppInterop.Runtime;
 using Il2CppInterop.Runtime.InteropTypes.Arrays;
 using UnityEngine;
@@ -12,7 +11,7 @@ namespace RenvoVo;
 
 // Color filter: a Channel Mixer in the game's volume profile, applied periodically
 // and toggled with a hotkey.
-internal partial class ColorFilterBehaviour : MonoBehaviour
+internal class ColorFilterBehaviour : MonoBehaviour
 {
     internal static bool Available { get; private set; } = true;
 
@@ -34,7 +33,7 @@ internal partial class ColorFilterBehaviour : MonoBehaviour
             {
                 // Any failure reading the key, such as a key missing from this keyboard, is
                 // swallowed so the periodic apply below still runs.
-                if (((UnityEngine.InputSystem.Controls.ButtonControl)kb[Plugin.FilterKey.Value]).wasPressedThisFrame)
+                if (kb[Plugin.FilterKey.Value].wasPressedThisFrame)
                     Toggle();
             }
             catch (Exception) { }

@@ -3,7 +3,6 @@ using Il2CppInterop.Runtime.Attributes;
 using LanteFen;
 using UnityEngine;
 using UnityEngine.InputSystem;
-using UnityEngine.InputSystem.Controls;
 
 namespace RenvoVo;
 

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using HarmonyLib;
-using Il2CppInterop.Runtime.Attributes;
 using UnityEngine;
 using UnityEngine.InputSystem;
 
