@@ -35,9 +35,9 @@ public class Plugin : BasePlugin
     public const string Version = "1.1.0";
 
     /// <summary>
-    /// `new` hides BasePlugin.Log under a static name that other classes can reach.
+    /// BasePlugin.Log under a static name that other classes can reach.
     /// </summary>
-    internal static new ManualLogSource Logger = null!;
+    internal static ManualLogSource Logger = null!;
 
     internal static ConfigEntry<VisionSetting> Vision = null!;
     internal static ConfigEntry<FilterSetting> Filter = null!;
